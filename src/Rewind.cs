@@ -1,6 +1,7 @@
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Text.RegularExpressions;
 
 namespace Toolbox.Core;
 
@@ -238,4 +239,25 @@ public sealed record ProgramAudit(IReadOnlyList<ProgramMapping> Mappings)
         }
     }
     private int Count(string status) => Mappings.Count(mapping => mapping.Status == status);
+}
+
+public sealed record RewindQuote(string Text);
+
+public sealed record RewindRecap(RewindQuote Latest, IReadOnlyList<RewindQuote> Context);
+
+public static class Rewind
+{
+    private const string StopMarker = "--- STOP HERE ---";
+
+    public static RewindRecap Run(string transcript)
+    {
+        // Only text before the stop marker was listened to; with no marker, all of it was.
+        var stop = transcript.IndexOf(StopMarker, StringComparison.Ordinal);
+        var listened = stop < 0 ? transcript : transcript[..stop];
+        // A sentence starts at a non-space character and ends at its . ! or ?, so each match is
+        // already trimmed and stays verbatim, line breaks included; an unfinished tail is dropped.
+        var sentences = Regex.Matches(listened, @"[^.!?\s][^.!?]*[.!?]+").Select(match => new RewindQuote(match.Value)).ToList();
+        if (sentences.Count == 0) throw new ArgumentException("Listen to at least one full sentence before the stop marker.");
+        return new RewindRecap(sentences[^1], sentences[Math.Max(0, sentences.Count - 4)..^1]);
+    }
 }
