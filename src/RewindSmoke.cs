@@ -1,5 +1,3 @@
-using System.Collections.Concurrent;
-
 namespace Toolbox.Core;
 
 public static class RewindSmoke
