@@ -4,9 +4,9 @@ public static class RewindSmoke
 {
     public static void Verify(ModuleCatalog catalog, string starterRoot)
     {
-        var clean = ModuleCatalog.ReadPackage(Path.Combine(starterRoot, "text-cleaner.toolboxmodule"));
-        var cleanManifest = catalog.Verify(clean);
-        catalog.Install(clean, cleanManifest.Capabilities.ToHashSet(StringComparer.Ordinal));
+        var cleaner = ModuleCatalog.ReadPackage(Path.Combine(starterRoot, "text-cleaner.toolboxmodule"));
+        var cleanerManifest = catalog.Verify(cleaner);
+        catalog.Install(cleaner, cleanerManifest.Capabilities.ToHashSet(StringComparer.Ordinal));
         // Installing text-cleaner first gives the later uninstall a neighbour to disturb; the
         // profile must not already hold rewind.
         if (catalog.Installed("rewind") is not null) throw new InvalidOperationException("The Rewind smoke test requires an empty profile.");
@@ -27,7 +27,7 @@ public static class RewindSmoke
 
         catalog.Uninstall("rewind");
         // Removal must leave text-cleaner at the exact version installed above.
-        if (catalog.Installed("rewind") is not null || catalog.Installed("text-cleaner")?.Version != cleanManifest.Version)
+        if (catalog.Installed("rewind") is not null || catalog.Installed("text-cleaner")?.Version != cleanerManifest.Version)
             throw new InvalidOperationException("Rewind removal changed another module or left itself installed.");
     }
 }
